@@ -1,8 +1,5 @@
 using System.Linq;
 
-/// <summary>One supported game: its base-title ID (NCA titleId masked to 0xFFFFFFFFFFFFE000) and display name.</summary>
-public sealed record GameDef(ulong Id, string Name);
-
 public sealed record ClassifyResult(
     ulong BaseTitleId,
     string? GameName,
