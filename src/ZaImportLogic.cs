@@ -24,13 +24,13 @@ public static class ZaImportLogic
             return new ClassifyResult(0, null, -1, -1, [], "no game packages found");
 
         // Zero means no match. When several games are present, SupportedGames order decides.
-        ulong zaBase = SupportedGames.Select(g => g.Id).FirstOrDefault(id => entries.Any(e => e.TitleId == id));
+        ulong baseTitleId = SupportedGames.Select(g => g.Id).FirstOrDefault(id => entries.Any(e => e.TitleId == id));
         // DLC-only sets may hold no entry with the exact base ID, so masked public-data IDs are
         // matched instead.
-        if (zaBase == 0 && aocOnly)
-            zaBase = SupportedGames.Select(g => g.Id)
+        if (baseTitleId == 0 && aocOnly)
+            baseTitleId = SupportedGames.Select(g => g.Id)
                 .FirstOrDefault(id => entries.Any(e => e.IsPublicData && (e.TitleId & 0xFFFFFFFFFFFFE000UL) == id));
-        if (zaBase == 0)
+        if (baseTitleId == 0)
         {
             string names = string.Join(" or ", SupportedGames.Select(g => g.Name));
             string error = aocOnly
@@ -39,7 +39,7 @@ public static class ZaImportLogic
             return new ClassifyResult(0, null, -1, -1, [], error);
         }
 
-        string gameName = SupportedGames.First(g => g.Id == zaBase).Name;
+        string gameName = SupportedGames.First(g => g.Id == baseTitleId).Name;
         int baseIndex = -1, updateIndex = -1;
         var dlcByTitle = new Dictionary<ulong, int>();
         var dlcOrder = new List<ulong>();
@@ -48,13 +48,13 @@ public static class ZaImportLogic
         {
             var e = entries[i];
             // Masking groups the base, update and DLC title IDs under one base ID.
-            if ((e.TitleId & 0xFFFFFFFFFFFFE000UL) != zaBase) continue;
+            if ((e.TitleId & 0xFFFFFFFFFFFFE000UL) != baseTitleId) continue;
             if (e.IsProgram)
             {
                 // A patch program is the update. A program counts as the base only when its ID
                 // equals the base ID exactly.
                 if (e.IsPatch) updateIndex = i;
-                else if (e.TitleId == zaBase) baseIndex = i;
+                else if (e.TitleId == baseTitleId) baseIndex = i;
             }
             else if (e.IsPublicData)
             {
@@ -68,15 +68,15 @@ public static class ZaImportLogic
         if (!aocOnly && baseIndex < 0)
         {
             string names = string.Join(" or ", SupportedGames.Select(g => g.Name));
-            return new ClassifyResult(zaBase, gameName, -1, updateIndex, [],
+            return new ClassifyResult(baseTitleId, gameName, -1, updateIndex, [],
                 $"the base game of {names} isn't among these files");
         }
 
         var dlcIndices = dlcOrder.Select(tid => dlcByTitle[tid]).ToList();
         if (aocOnly && dlcIndices.Count == 0)
-            return new ClassifyResult(zaBase, gameName, baseIndex, updateIndex, [], $"no {gameName} DLC packages found in these files");
+            return new ClassifyResult(baseTitleId, gameName, baseIndex, updateIndex, [], $"no {gameName} DLC packages found in these files");
 
-        return new ClassifyResult(zaBase, gameName, baseIndex, updateIndex, dlcIndices, null);
+        return new ClassifyResult(baseTitleId, gameName, baseIndex, updateIndex, dlcIndices, null);
     }
 
     /// <returns>
